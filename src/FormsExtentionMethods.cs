@@ -7,7 +7,7 @@ namespace SolmeTix.Extended.MAUI
         /// <summary>
         /// Same as Page.BindingContext, but with cast to ExtendedPageVM.
         /// </summary>
-        public static ExtendedPageVM GetViewModel(this Microsoft.Maui.Controls.Page page)
+        public static ExtendedPageVM GetViewModel(Microsoft.Maui.Controls.Page page)
         {
             // Returns null when the binding context is unset or is not an ExtendedPageVM, so
             // callers must check.
@@ -16,7 +16,7 @@ namespace SolmeTix.Extended.MAUI
         /// <summary>
         /// Same as Page.BindingContext, but with cast to specified ExtendedPageVM.
         /// </summary>
-        public static T GetViewModel<T>(this Microsoft.Maui.Controls.Page page) where T : ExtendedPageVM
+        public static T GetViewModel<T>(Microsoft.Maui.Controls.Page page) where T : ExtendedPageVM
         {
             // Returns null when the binding context is not a T.
             return page.BindingContext as T;

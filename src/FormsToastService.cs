@@ -1,5 +1,4 @@
 using SolmeTix.Extended.Core;
-using SolmeTix.SystemExtentions;
 using System;
 
 namespace SolmeTix.Extended.MAUI

@@ -1,5 +1,4 @@
 using SolmeTix.Extended.Core;
-using SolmeTix.MAUI;
 using Microsoft.Maui.Controls;
 using System;
 

@@ -54,5 +54,5 @@ public class ExtendedPageVMWithPageBinder : BindingController<Page, ExtendedPage
         UpdateTitle();
     }
 
-    private void UpdateTitle() => View.Title = Frame.Title.DisplayText;
+    private void UpdateTitle() => View.Title = Frame.Title.Text;
 }

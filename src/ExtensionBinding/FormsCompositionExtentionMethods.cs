@@ -16,18 +16,18 @@ namespace SolmeTix.Extended.MAUI.ExtensionBinding
              where T : class 
              where B : T, IPageExtention, new()
         {
-            batch.RegisterController(() => new PageExtendController<T, B>(isLazy));
+            batch.RegisterController(() => new Controllers.PageExtendController<T, B>(isLazy));
         }
 
         /// <summary>
         /// Same pattern as page extensions, applied at application level through
-        /// IApplicationExtention.
+        /// IApplicationExtension.
         /// </summary>
         public static void RegisterApplicationExtention<T, B>(this ICompositionBatch batch, bool isLazy = false)
              where T : class
-             where B : T, IApplicationExtention, new()
+             where B : T, IApplicationExtension, new()
         {
-            batch.RegisterController(() => new ApplicationExtendController<T, B>(isLazy));
+            batch.RegisterController(() => new Controllers.ApplicationExtendController<T, B>(isLazy));
         }
     }
 }

@@ -23,7 +23,7 @@ public static class MauiCompositionExtensionMethods
     {
         // The factory creates a new controller each time the batch asks for one, and each
         // controller gets the given isLazy.
-        batch.RegisterController<PageExtendController<T, B>>(() => new PageExtendController<T, B>(isLazy));
+        batch.RegisterController<Controllers.PageExtendController<T, B>>(() => new Controllers.PageExtendController<T, B>(isLazy));
     }
     /// <summary>
     /// Register the application extension for virtual view model
@@ -38,6 +38,6 @@ public static class MauiCompositionExtensionMethods
     {
         // This is the application counterpart of RegisterPageExtension; it binds to
         // BindableApplication and ApplicationVM.
-        batch.RegisterController<ApplicationExtendController<T, B>>(() => new ApplicationExtendController<T, B>(isLazy));
+        batch.RegisterController<Controllers.ApplicationExtendController<T, B>>(() => new Controllers.ApplicationExtendController<T, B>(isLazy));
     }
 }

@@ -1,7 +1,5 @@
 using System;
 using SolmeTix;
-using SolmeTix.ObjectModel;
-using SolmeTix.MAUI;
 using SolmeTix.Extended.Core;
 using SolmeTix.Extended.MAUI.Domain;
 using VisualElement = Microsoft.Maui.Controls.VisualElement;

@@ -3,12 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using SolmeTix.Extended.Core;
 using SolmeTix.Extended.MAUI;
-using SolmeTix.Extended.MAUI.Extentions.Navigation;
 using SolmeTix.Extended.MAUI.Helpers;
 using Microsoft.Maui.Controls;
 
 namespace SolmeTix.Extended.MAUI.Services
 {
+	using SolmeTix.Extended.MAUI.Extentions.Navigation;
+
 	/// <summary>
 	/// Navigation is always driven through the current application's main page; no external manager
 	/// is exposed, so ExternalManager is null and CurrentManager is this instance.
@@ -180,14 +181,14 @@ namespace SolmeTix.Extended.MAUI.Services
 		/// <param name="transitionStyle">The transition style.</param>
 		/// <param name="inflateBundle">The arguments that would be passed to view model that provides them.</param>
 		/// <param name="animated">if set to <c>true</c> the transition will be animated.</param>
-		public void ShowView<T>(NavParams navParameters = NavParams.SaveAsParent, Core.TransitionStyle transitionStyle = null,
+		public void ShowView<T>(NavParams navParameters = NavParams.UseTrail, Core.TransitionStyle transitionStyle = null,
 			Action<IPageVMBundle> inflateBundle = null, bool animated = true) where T : ExtendedPageVM, new()
 		{
 			var nav = MainNavigation;
 			var currentView = nav.Current();
-			// With UseExisting, a current page already of type T gets the arguments instead of a
+			// With EnterOnly, a current page already of type T gets the arguments instead of a
 			// new page; a null bundle is not passed.
-			if (navParameters.HasFlag(NavParams.UseExisting))
+			if (navParameters.HasFlag(NavParams.EnterOnly))
 			{
 				var vm = currentView?.GetViewModel() as T;
 				if (vm != null)
@@ -202,14 +203,14 @@ namespace SolmeTix.Extended.MAUI.Services
 			var bindablePage = page as IBindablePage;
 			if (bindablePage == null)
 				throw new Exception("Page is not IBindablePage");
-			// A page not saved as parent is marked weak.
-			bindablePage.IsWeakPage = !navParameters.HasFlag(NavParams.SaveAsParent);
+			// A page without UseTrail is marked weak.
+			bindablePage.IsWeakPage = !navParameters.HasFlag(NavParams.UseTrail);
 			bindablePage.Bundle = BundleHelper.CreateBundle(inflateBundle, animated);
 			// Clean runs only after the push completes, so the new page is on the stack before
 			// others go.
 			nav.PushAsync(bindablePage as Page, animated).OnCompletedOnUI(() =>
 				{
-					if (navParameters.HasFlag(NavParams.ClearStack))
+					if (navParameters.HasFlag(NavParams.RemoveTrail))
 						nav.Clean(bindablePage as Page, clearBackStack: true);
 					else
 						nav.Clean(bindablePage as Page);
@@ -220,7 +221,7 @@ namespace SolmeTix.Extended.MAUI.Services
 		/// Only the last page is pushed; the rest are inserted beneath it afterwards, so one
 		/// transition shows several pages. An empty or null array does nothing.
 		/// </summary>
-		public void ShowViews(ShowInfo[] viewInfos, NavParams navParameters = NavParams.SaveAsParent, Core.TransitionStyle transitionStyle = null, bool animated = true)
+		public void ShowViews(ShowInfo[] viewInfos, NavParams navParameters = NavParams.UseTrail, Core.TransitionStyle transitionStyle = null, bool animated = true)
 		{
 			var nav = MainNavigation;
 			if (viewInfos.IsNullOrEmpty())
@@ -231,7 +232,7 @@ namespace SolmeTix.Extended.MAUI.Services
 				var page = page1 as IBindablePage;
 				if (page == null)
 					throw new Exception("Page is not IBindablePage");
-				page.IsWeakPage = !navParameters.HasFlag(NavParams.SaveAsParent);
+				page.IsWeakPage = !navParameters.HasFlag(NavParams.UseTrail);
 				page.Bundle = BundleHelper.CreateBundle(info.InflateBundleAction, animated);
 				return page;
 			}).ToArray();
@@ -240,7 +241,7 @@ namespace SolmeTix.Extended.MAUI.Services
 			{
 				// If the push did not land in the stack, no cleaning or inserting is done.
 				if (!nav.NavigationStack.Contains(lastPage as Page)) return;//тут проверка, добавилось ли наше новое окно в стек (иногда кидает ошибку о том, что нужна главная страница), если нет, то не удаляем
-				if (navParameters.HasFlag(NavParams.ClearStack))
+				if (navParameters.HasFlag(NavParams.RemoveTrail))
 					nav.Clean(lastPage as Page, clearBackStack: true);
 				else
 					nav.Clean(lastPage as Page);

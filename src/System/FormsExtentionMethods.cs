@@ -11,13 +11,13 @@ namespace System
 		/// <summary>
 		/// Returns null when the page has no binding context or it is not an ExtendedPageVM.
 		/// </summary>
-		public static ExtendedPageVM GetViewModel(this Microsoft.Maui.Controls.Page page)
+		public static ExtendedPageVM GetViewModel(Microsoft.Maui.Controls.Page page)
 		{
 			return page.BindingContext as ExtendedPageVM;
 		}
 
 
-		public static T GetViewModel<T>(this Microsoft.Maui.Controls.Page page) where T : ExtendedPageVM
+		public static T GetViewModel<T>(Microsoft.Maui.Controls.Page page) where T : ExtendedPageVM
 		{
 			return page.BindingContext as T;
 		}

@@ -11,7 +11,7 @@ internal static class NavigationStackHelper
     /// The navigation stack the page lives in. For a page inside a <see cref="NavigationPage"/> this is the
     /// stack of that <see cref="NavigationPage"/>; the page's own stack otherwise.
     /// </summary>
-    internal static INavigation? Capture(Page page)
+    internal static INavigation? Capture(this Page page)
     {
         // Walks up the parent chain so a page nested inside a NavigationPage uses that container's
         // stack rather than its own.
@@ -25,16 +25,16 @@ internal static class NavigationStackHelper
     /// Modal pages come first, then the navigation stack, so lookups by view-model type check modal
     /// pages before pushed pages.
     /// </summary>
-    internal static IEnumerable<Page> Views(INavigation? navigation) =>
+    internal static IEnumerable<Page> Views(this INavigation? navigation) =>
         (navigation?.ModalStack ?? Array.Empty<Page>()).Concat(navigation?.NavigationStack ?? Array.Empty<Page>());
 
     /// <summary>
     /// The top modal page wins over the navigation stack, since it is the one on screen.
     /// </summary>
-    internal static Page? Current(INavigation? navigation) =>
+    internal static Page? Current(this INavigation? navigation) =>
         navigation?.ModalStack.LastOrDefault() ?? navigation?.NavigationStack.LastOrDefault();
 
-    internal static void Remove(INavigation navigation, Page? page)
+    internal static void Remove(this INavigation navigation, Page? page)
     {
         var stack = navigation.NavigationStack;
         // The top page is never removed this way; leaving it is the job of a pop.
@@ -42,7 +42,7 @@ internal static class NavigationStackHelper
             navigation.RemovePage(page);
     }
 
-    internal static void Clean(INavigation navigation, Page keep, bool clear = false)
+    internal static void Clean(this INavigation navigation, Page keep, bool clearBackStack = false)
     {
         // If the kept page is not in the stack, nothing is removed, so a push that did not land
         // leaves the stack as it was.
@@ -51,15 +51,15 @@ internal static class NavigationStackHelper
 
         foreach (var page in navigation.NavigationStack.ToArray())
         {
-            // Without clear, only weak pages are dropped; with clear, every page except keep is
-            // dropped.
-            if (page == keep || (!clear && page is not IBindablePage { IsWeakPage: true }))
+            // Without clearBackStack, only weak pages are dropped; with it, every page except keep
+            // is dropped.
+            if (page == keep || (!clearBackStack && page is not IBindablePage { IsWeakPage: true }))
                 continue;
             Remove(navigation, page);
         }
     }
 
-    internal static async Task GoBackAsync(INavigation navigation, bool animated)
+    internal static async Task GoBackAsync(this INavigation navigation, bool animated)
     {
         if (navigation.ModalStack.Count > 0)
         {
@@ -79,7 +79,7 @@ internal static class NavigationStackHelper
         Clean(navigation, navigation.NavigationStack.LastOrDefault());
     }
 
-    internal static async Task<bool> GoBackToAsync(INavigation navigation, Page target, bool animated)
+    internal static async Task<bool> GoBackToAsync(this INavigation navigation, Page target, bool animated)
     {
         if (target is null || !Views(navigation).Contains(target)) return false;
 
@@ -137,7 +137,7 @@ internal static class NavigationStackHelper
         return true;
     }
 
-    internal static async Task GoBackToRootAsync(INavigation navigation, bool animated)
+    internal static async Task GoBackToRootAsync(this INavigation navigation, bool animated)
     {
         while (navigation.ModalStack.Count > 0) await navigation.PopModalAsync(animated);
         // All modals are popped first because PopToRootAsync only affects the navigation stack.
