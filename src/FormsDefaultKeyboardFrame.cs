@@ -12,7 +12,7 @@ namespace SolmeTix.Extended.MAUI
 		{
 			// Subscribes for the frame's lifetime; the finalizer is the only place that
 			// unsubscribes.
-			_token = GlobalMessageBus.SubscribeOn<ElementFocusedGlobalMessage>(OnElementFocused);
+			_token = GlobalMessageBus.SubscribeOn<Domain.ElementFocusedGlobalMessage>(OnElementFocused);
 		}
 
 		~FormsDefaultKeyboardFrame()
@@ -25,7 +25,7 @@ namespace SolmeTix.Extended.MAUI
 		/// </summary>
 		private WeakReference<VisualElement> _focusedElementRef = new WeakReference<VisualElement>(null);
 
-		private void OnElementFocused(ElementFocusedGlobalMessage message) 
+		private void OnElementFocused(Domain.ElementFocusedGlobalMessage message) 
 		{
 			// Refocusing the same element only refreshes Editing; a new element also changes
 			// FocusedFrame.

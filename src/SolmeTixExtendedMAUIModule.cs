@@ -15,8 +15,8 @@ public class SolmeTixExtendedMAUIModule : Module
     /// </summary>
     public override void RegisterServices(ICompositionBatch batch)
     {
-        batch.RegisterController(() => new ElementFocusChangedController());
-        batch.RegisterController(() => new ExtendedPageVMWithPageBinder());
+        batch.RegisterController(() => new Controllers.ElementFocusChangedController());
+        batch.RegisterController(() => new Controllers.ExtendedPageVMWithPageBinder());
 
         batch.RegisterController(() => new ExtendedCollectionViewTemplateInjectingController());
         batch.RegisterController(() => new ExtendedStackLayoutTemplateInjectingController());

@@ -1,8 +1,8 @@
 using SolmeTix.Extended.Core;
-using SolmeTix.Extended.MAUI.Templates;
 
 namespace SolmeTix.Extended.MAUI.Controllers;
 
+using SolmeTix.Extended.MAUI.Templates;
 
 /// <summary>
 /// Inject the <see cref="ExtendedDataTemplateSelector"/> if <see cref="CarouselView.ItemTemplate"/> is empty.

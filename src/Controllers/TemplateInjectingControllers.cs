@@ -1,9 +1,10 @@
 using SolmeTix.Extended.Core;
 using SolmeTix.Extended.MAUI.Controllers;
-using SolmeTix.Extended.MAUI.Templates;
 using Microsoft.Maui.Controls;
 
 namespace SolmeTix.Extended.MAUI.Controllers;
+
+using SolmeTix.Extended.MAUI.Templates;
 
 [RunsBeforeAll]
 public class ExtendedCollectionViewTemplateInjectingController : BindingController<CollectionView, IListFrameOut<ExtendedItemVM>>

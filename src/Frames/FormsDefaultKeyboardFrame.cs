@@ -1,11 +1,12 @@
 using System;
 using SolmeTix;
 using SolmeTix.Extended.Core;
-using SolmeTix.Extended.MAUI.Domain;
 using VisualElement = Microsoft.Maui.Controls.VisualElement;
 
 namespace SolmeTix.Extended.MAUI.Frames
 {
+    using SolmeTix.Extended.MAUI.Domain;
+
     public class FormsDefaultKeyboardFrame : Frame, IKeyboardFrame
     {
         private readonly ISubscribtionToken _token;

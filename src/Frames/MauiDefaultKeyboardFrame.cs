@@ -1,10 +1,11 @@
 using System;
-using SolmeTix.Extended.MAUI.Domain;
 using Microsoft.Maui.Controls;
 using IKeyboardFrame = SolmeTix.Extended.Core.IKeyboardFrame;
 
 namespace SolmeTix.Extended.MAUI.Frames
 {
+    using SolmeTix.Extended.MAUI.Domain;
+
     /// <summary>
     /// Default MAUI implementation of <see cref="IKeyboardFrame"/>.
     /// Tracks the single currently focused element globally via the message bus,
