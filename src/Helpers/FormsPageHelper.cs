@@ -30,8 +30,8 @@ namespace SolmeTix.Extended.MAUI.Helpers
 
         public static BindableContentPage InstantiatePage(Type viewModelType)
         {
-            // Unlike the generic overload, no "Page" suffix is appended to the name.
-            var page = InstantiatePage(PageHelper.GetPageViewModelName(viewModelType));
+            // As in the generic overload, the page name is the view model name with a "Page" suffix.
+            var page = InstantiatePage(PageHelper.GetPageViewModelName(viewModelType) + "Page");
             page.ProvidedViewModelType = viewModelType;
             return page;
         }

@@ -40,8 +40,8 @@ namespace SolmeTix.Extended.MAUI.Helpers
 
 		public static Page InstantiatePage(Type viewModelType)
 		{
-			// Unlike the generic overload, no "Page" suffix is added to the name here.
-			var bindablePage = InstantiatePage(PageHelper.GetPageViewModelName(viewModelType)) as IBindablePage;
+			// As in the generic overload, the page name is the view model name with a "Page" suffix.
+			var bindablePage = InstantiatePage(PageHelper.GetPageViewModelName(viewModelType) + "Page") as IBindablePage;
 			if (bindablePage == null)
 				throw new Exception("Page is not IBindablePage");
 			bindablePage.ProvidedViewModelType = viewModelType;
