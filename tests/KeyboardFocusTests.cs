@@ -12,13 +12,18 @@ public class KeyboardFocusTests
         { () => [new SolmeTixExtendedXamarinFormsModule()], () => new FormsDefaultKeyboardFrame() },
     };
 
+    private readonly List<Entry> _entries = new();
+
     /// <summary>An entry bound to a frame, whose focus requests are granted as a platform grants them.</summary>
-    private static Entry BoundEntry(Frame frame)
+    private Entry BoundEntry(Frame frame)
     {
         var entry = new Entry();
+        _entries.Add(entry);
 #pragma warning disable CS0618 // The request event is what a platform answers.
         entry.FocusChangeRequested += (_, request) =>
         {
+            foreach (var other in _entries.Where(other => request.Focus && other != entry))
+                ((IView)other).IsFocused = false;
             ((IView)entry).IsFocused = request.Focus;
             request.Result = true;
         };
@@ -47,6 +52,10 @@ public class KeyboardFocusTests
         keyboard.Editing = false;
         Assert.False(secondEntry.IsFocused);
         Assert.False(keyboard.Editing);
+
+        keyboard.FocusedFrame = first;
+        keyboard.FocusedFrame = null;
+        Assert.False(firstEntry.IsFocused);
     }
 
     [Theory, MemberData(nameof(Keyboards))]

@@ -131,6 +131,8 @@ public class NavigationTests
 
         navigator.GoBack();
         Assert.Equal("Start", Stack);
+        navigator.GoBack();
+        Assert.Equal("Start", Stack);
     }
 
     [Theory, MemberData(nameof(Navigators))]

@@ -31,6 +31,11 @@ public class RecordingFlyoutPage : BindableFlyoutPage
     }
 }
 
+public class UntitledVM : ExtendedPageVM
+{
+    public UntitledVM() => Title = null;
+}
+
 [IgnoreBindingInject]
 public class UnboundPage : BindableContentPage
 {
@@ -97,6 +102,19 @@ public class PageBindingTests
         Assert.IsType<RecordingVM>(bindable.ViewModel);
         Assert.Null(FrameBinder.GetBindedFrame(page));
         Assert.Null(page.Title);
+    }
+
+    [Fact]
+    public void ViewModelGivenBeforeThePushIsKeptAndOneWithoutTitleLeavesThePageTitle()
+    {
+        var vm = new UntitledVM();
+        var page = new BindableContentPage { ViewModel = vm, Title = "Own" };
+
+        Push(TestApp.Start(), page);
+
+        Assert.Same(vm, page.ViewModel);
+        Assert.Same(vm, FrameBinder.GetBindedFrame(page));
+        Assert.Equal("Own", page.Title);
     }
 
     [Theory, MemberData(nameof(Pages))]
