@@ -1,4 +1,3 @@
-using System.Collections;
 using SolmeTix.Extended.Core;
 using SolmeTix.Trimming;
 using Xunit;
@@ -27,10 +26,8 @@ public class RowItemVM : ExtendedItemVM
 {
 }
 
-public class ItemsFrame(params ExtendedItemVM[] items) : Frame, IListFrameOut<ExtendedItemVM>
+public class ItemsFrame : Frame, IListFrameOut<ExtendedItemVM>
 {
-    public IEnumerator<ExtendedItemVM> GetEnumerator() => ((IEnumerable<ExtendedItemVM>)items).GetEnumerator();
-    IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 }
 
 public class ListTemplateTests

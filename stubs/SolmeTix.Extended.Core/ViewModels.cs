@@ -63,8 +63,8 @@ public class ApplicationVM : Frame
     }
 }
 
-/// <summary>A frame of a list, read as a sequence of its item frames.</summary>
-public interface IListFrameOut<out T> : IFrame, IEnumerable<T>
+/// <summary>A frame of a list of T item frames.</summary>
+public interface IListFrameOut<out T> : IFrame
 {
 }
 
