@@ -65,11 +65,12 @@ namespace SolmeTix.Extended.MAUI
             string resourceId = null;
             var fileName = name + ".xaml";
 
-            // The first attribute whose path ends with the file name is used, so two layouts
-            // sharing a file name in different folders resolve to whichever is listed first.
+            // The first attribute whose path is the file name, or ends with "/" and the file name, is
+            // used, so two layouts sharing a file name in different folders resolve to whichever is
+            // listed first.
             foreach (var attribute in assembly.GetCustomAttributes<XamlResourceIdAttribute>())
             {
-                if (attribute.Path.EndsWith(fileName))
+                if (("/" + attribute.Path).EndsWith("/" + fileName))
                 {
                     resourceId = attribute.ResourceId;
                     break;

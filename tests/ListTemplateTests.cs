@@ -26,6 +26,10 @@ public class RowItemVM : ExtendedItemVM
 {
 }
 
+public class XamlRowVM : ExtendedItemVM
+{
+}
+
 public class ItemsFrame : Frame, IListFrameOut<ExtendedItemVM>
 {
 }
@@ -79,6 +83,9 @@ public class ListTemplateTests
         FrameBinder.Bind(list, new ItemsFrame());
 
         Assert.IsType<Cell_RowItem>(CellOf(list, list.ItemTemplate, new RowItemVM()));
+        // BigCell_XamlRow.xaml ends with the same file name and is listed first.
+        var fromXaml = Assert.IsType<ViewCell>(CellOf(list, list.ItemTemplate, new XamlRowVM()));
+        Assert.Equal("A row from XAML", ((Label)fromXaml.View).Text);
         var error = Assert.Throws<Exception>(() => FrameBinder.Bind(new ListView(), new ItemsFrame()));
         Assert.Equal("ListView must have CachingStrategy=\"RecycleElement\" in xaml", error.Message);
     }

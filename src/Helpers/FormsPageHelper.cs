@@ -66,11 +66,11 @@ namespace SolmeTix.Extended.MAUI.Helpers
             string likelyTargetName = null;
 
             string targetPath = name + ".xaml";
-            // Takes the first attribute whose path ends with the target, so "MainPage.xaml" also
-            // matches "OtherMainPage.xaml".
+            // Takes the first attribute whose path is the target or ends with "/" and the target, so
+            // "MainPage.xaml" does not match "OtherMainPage.xaml".
             foreach (XamlResourceIdAttribute res in assembly.GetCustomAttributes<XamlResourceIdAttribute>())
             {
-                if (res.Path.EndsWith(targetPath))
+                if (("/" + res.Path).EndsWith("/" + targetPath))
                 {
                     likelyTargetName = res.ResourceId;
                     break;

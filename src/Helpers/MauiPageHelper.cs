@@ -76,11 +76,11 @@ namespace SolmeTix.Extended.MAUI.Helpers
 			var assembly = Microsoft.Maui.Controls.Application.Current!.GetType().GetTypeInfo().Assembly;
 			var likelyTargetName = String.Empty;
 			var expectedFilename = name + ".xaml";
-			// The first XamlResourceId whose path ends with the file name wins, so similar names
-			// in different folders can clash.
+			// The first XamlResourceId whose path ends with "/" and the file name (or is the file name)
+			// wins, so the same file name in different folders can clash.
 			foreach (var nameAttribute in assembly.GetCustomAttributes<XamlResourceIdAttribute>())
 			{
-				if (nameAttribute.Path.EndsWith(expectedFilename))
+				if (("/" + nameAttribute.Path).EndsWith("/" + expectedFilename))
 				{
 					likelyTargetName = nameAttribute.ResourceId;
 					break;
