@@ -203,7 +203,7 @@ namespace SolmeTix.Extended.MAUI
                 if (inflateBundle != null)
                     pageVM.ReturnArguments(bundle);
 
-                bundle.CallCompletionIfAvailable(pageVM);
+                bundle?.CallCompletionIfAvailable(pageVM);
             });
         }
 
@@ -253,12 +253,13 @@ namespace SolmeTix.Extended.MAUI
             if (viewInfos.IsNullOrEmpty())
                 return;
 
-            var pages = viewInfos.Select((info) =>
+            var pages = viewInfos.Select((info, index) =>
             {
                 var page = FormsPageHelper.InstantiatePage(info.ViewModelType);
 
                 page.IsWeakPage = !navParameters.HasFlag(NavParams.SaveInBackStack);
-                page.Bundle = BundleHelper.CreateBundle(info.InflateBundleAction);
+                // The completion goes with the last page, the one shown, as ShowView gives it to its page.
+                page.Bundle = BundleHelper.CreateBundle(info.InflateBundleAction, index == viewInfos.Length - 1 ? completion : null);
 
                 return page;
             }).ToArray();

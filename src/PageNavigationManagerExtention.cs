@@ -164,7 +164,7 @@ namespace SolmeTix.Extended.MAUI
 				{
 					// Removes pages between the back page and the new page; both ends stay.
 					var pages = AllViews
-				  .SkipWhile(p => p != backPage).Skip(1).TakeWhile(p => p != page);
+				  .SkipWhile(p => p != backPage).Skip(1).TakeWhile(p => p != page).ToArray();
 
 					foreach (var p in pages)
 					{
@@ -189,9 +189,7 @@ namespace SolmeTix.Extended.MAUI
 				{
 					vm.ReturnArguments(bundle);
 				}
-				// Unlike the other back paths, no null check here: bundle is null when both
-				// callbacks are null.
-				bundle.CallCompletionIfAvailable(vm);
+				bundle?.CallCompletionIfAvailable(vm);
 			});
 		}
 
@@ -240,11 +238,11 @@ namespace SolmeTix.Extended.MAUI
             // Weak pages are already removed even when the list is empty and nothing is pushed.
             if (viewInfos.IsNullOrEmpty()) return;
 
-            var pages = viewInfos.Select(info => 
+            var pages = viewInfos.Select((info, index) => 
             {
                 var page = FormsPageHelper.InstantiatePage(info.ViewModelType);
                 page.IsWeakPage = !navParameters.HasFlag(NavParams.PushAndKeepStack);
-                page.Bundle = BundleHelper.CreateBundle(info.InflateBundleAction, null);
+                page.Bundle = BundleHelper.CreateBundle(info.InflateBundleAction, index == viewInfos.Length - 1 ? completion : null);
 
                 return page;
             }).ToArray();
