@@ -31,10 +31,10 @@ namespace SolmeTix.Extended.MAUI
 
 
         /// <summary>
-        /// Throws when no page is present, because CurrentPage is cast and dereferenced without a
-        /// null check.
+        /// Throws when no page is present, because CurrentPage is dereferenced without a null
+        /// check.
         /// </summary>
-        public ExtendedPageVM CurrentPageVM => ((Page)CurrentPage).BindingContext as ExtendedPageVM;
+        public ExtendedPageVM CurrentPageVM => CurrentPage.BindingContext as ExtendedPageVM;
         public object CurrentView => CurrentPage;
 
 

@@ -34,7 +34,7 @@ namespace SolmeTix.Extended.MAUI.Frames
         private void OnElementFocused(ElementFocusedGlobalMessage message)
         {
             // Compares by reference, so an equal but different element counts as a new focus.
-            if (_focusedElementRef.TryGetTarget(out var wekeElement) && (object)wekeElement == (object)message.FocusedElement)
+            if (_focusedElementRef.TryGetTarget(out var element) && element == message.FocusedElement)
             {
                 FirePropertyChanged("Editing");
                 return;

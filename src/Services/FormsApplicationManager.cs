@@ -9,9 +9,9 @@ namespace SolmeTix.Extended.MAUI.Services
         {
             get
             {
-                // The double cast skips compile-time checks; an Application.Current that does not
-                // implement IApplicationView throws InvalidCastException.
-                return (IApplicationView)(object)Microsoft.Maui.Controls.Application.Current;
+                // An Application.Current that does not implement IApplicationView throws
+                // InvalidCastException.
+                return (IApplicationView)Microsoft.Maui.Controls.Application.Current;
             }
         }
     }

@@ -32,7 +32,7 @@ namespace SolmeTix.Extended.MAUI.Services
 
 		public INavigationManager ExternalManager => null;
 
-		public ExtendedPageVM CurrentPageVM => (CurrentPage as BindableObject)?.BindingContext as ExtendedPageVM;
+		public ExtendedPageVM CurrentPageVM => CurrentPage?.BindingContext as ExtendedPageVM;
 
 		public object CurrentView => CurrentPage;
 		public int ViewsCount => MainNavigation.Views().Count();

@@ -4,9 +4,9 @@ using SolmeTix.Extended.MAUI.ExtensionBinding;
 
 namespace SolmeTix.Extended.MAUI.Extentions.Interactions;
 
-public class SimpleInteractionsExtention : PageExtention, global::SolmeTix.Extended.Core.ISimpleInteractions
+public class SimpleInteractionsExtention : PageExtention, ISimpleInteractions
 {
-    public global::SolmeTix.Extended.Core.INotification<NotificationResult> AskUser(string message, string? title = null, string? cancelButtonTitle = null, string? acceptButtonTitle = null)
+    public INotification<NotificationResult> AskUser(string message, string? title = null, string? cancelButtonTitle = null, string? acceptButtonTitle = null)
     {
         // The shell reports Shown until the alert is closed.
         var shell = new NotificationShell<NotificationResult>(NotificationResult.Shown);
@@ -20,7 +20,7 @@ public class SimpleInteractionsExtention : PageExtention, global::SolmeTix.Exten
         return shell;
     }
 
-    public global::SolmeTix.Extended.Core.INotification<bool?> ShowError(string message, string? title = null, string? acceptButtonTitle = null)
+    public INotification<bool?> ShowError(string message, string? title = null, string? acceptButtonTitle = null)
     {
         // Stays false until the alert is closed, then becomes true.
         var shell = new NotificationShell<bool?>(false);
@@ -31,7 +31,7 @@ public class SimpleInteractionsExtention : PageExtention, global::SolmeTix.Exten
         return shell;
     }
 
-    public global::SolmeTix.Extended.Core.INotification<TaskExtensionMethods.Void> ShowFastNotification(string message, string? title = null)
+    public INotification<TaskExtensionMethods.Void> ShowFastNotification(string message, string? title = null)
     {
         var shell = new NotificationShell<TaskExtensionMethods.Void>(default);
         Page.DisplayAlert(title, message, "Ок").ContinueWith(t => shell.Awaiter.TrySetResult(default));
@@ -41,5 +41,5 @@ public class SimpleInteractionsExtention : PageExtention, global::SolmeTix.Exten
     /// <summary>
     /// A warning is shown in exactly the same way as an error.
     /// </summary>
-    public global::SolmeTix.Extended.Core.INotification<bool?> ShowWarning(string message, string? title = null, string? acceptButtonTitle = null) => ShowError(message, title, acceptButtonTitle);
+    public INotification<bool?> ShowWarning(string message, string? title = null, string? acceptButtonTitle = null) => ShowError(message, title, acceptButtonTitle);
 }

@@ -26,7 +26,7 @@ public class PageNavigationManagerExtention : PageExtention, INavigationManager
     /// This manager never hands off to another manager.
     /// </summary>
     public INavigationManager? ExternalManager => null;
-    public ExtendedPageVM? CurrentPageVM => (CurrentPage as BindableObject)?.BindingContext as ExtendedPageVM;
+    public ExtendedPageVM? CurrentPageVM => CurrentPage?.BindingContext as ExtendedPageVM;
     public object? CurrentView => CurrentPage;
     public int ViewsCount => NavigationStackHelper.Views(Navigation).Count();
     public bool HasAnyView => CurrentView is not null;
@@ -85,7 +85,7 @@ public class PageNavigationManagerExtention : PageExtention, INavigationManager
             throw new Exception("Page is not IBindablePage");
         bindable.Bundle = BundleHelper.CreateBundle(inflateBundle, animated);
         bindable.IsWeakPage = !addToBackStack;
-        navigation.PushAsync(page as Page, animated).OnCompletedOnUI(() =>
+        navigation.PushAsync(page, animated).OnCompletedOnUI(() =>
         {
             // If the push did not land, the stack is left unchanged.
             if (!navigation.NavigationStack.Contains(page))
@@ -127,7 +127,7 @@ public class PageNavigationManagerExtention : PageExtention, INavigationManager
         bindable.Bundle = BundleHelper.CreateBundle(inflateBundle, animated);
         bindable.IsWeakPage = !addToBackStack;
 
-        navigation.PushAsync(page as Page, animated).OnCompletedOnUI(() =>
+        navigation.PushAsync(page, animated).OnCompletedOnUI(() =>
         {
             if (!navigation.NavigationStack.Contains(page))
                 return;
@@ -174,7 +174,7 @@ public class PageNavigationManagerExtention : PageExtention, INavigationManager
         // Without UseTrail the page is weak and will be dropped once another page covers it.
         bindable.IsWeakPage = !navParameters.HasFlag(NavParams.UseTrail);
         bindable.Bundle = BundleHelper.CreateBundle(inflateBundle, animated);
-        navigation.PushAsync(page as Page, animated).OnCompletedOnUI(() =>
+        navigation.PushAsync(page, animated).OnCompletedOnUI(() =>
         {
             if (navParameters.HasFlag(NavParams.RemoveTrail))
                 NavigationStackHelper.Clean(navigation, page, true);
