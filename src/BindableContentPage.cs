@@ -74,8 +74,7 @@ public class BindableContentPage : ContentPage, IBindablePage
 
         var type = ReflectionTypes.Get(ProvidedViewModelType);
         // The view model type needs a public parameterless constructor.
-        var instance = Activator.CreateInstance(type);
-        return (ExtendedPageVM)instance;
+        return (ExtendedPageVM)Activator.CreateInstance(type);
     }
 
     protected override bool OnBackButtonPressed()

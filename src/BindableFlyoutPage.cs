@@ -73,8 +73,7 @@ public class BindableFlyoutPage : FlyoutPage, IBindablePage
 
         var type = ReflectionTypes.Get(ProvidedViewModelType);
         // The view model type needs a public parameterless constructor.
-        var instance = Activator.CreateInstance(type);
-        return (ExtendedPageVM)instance;
+        return (ExtendedPageVM)Activator.CreateInstance(type);
     }
 
     protected override bool OnBackButtonPressed()

@@ -118,7 +118,7 @@ namespace SolmeTix.Extended.MAUI
             MainNavigation.PushAsync(newPage).OnCompletedOnUI(() =>
             {
                 MainNavigation.RemovePage(currentPage);
-            }); ;
+            });
         }
 
         public void GoBackTo<T>(string vmTag = null, Action<IPageVMBundle> inflateBundle = null, Action<ExtendedPageVM, IPageVMBundle> completion = null)

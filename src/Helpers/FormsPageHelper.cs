@@ -92,9 +92,9 @@ namespace SolmeTix.Extended.MAUI.Helpers
                     if (!ResourceMatchesFilename(assembly, resource, targetPath))
                         continue;
 
-                    var filename = ReadResourceAsXaml(assembly, resource);
-                    if (filename != null)
-                        return filename;
+                    var xaml = ReadResourceAsXaml(assembly, resource);
+                    if (xaml != null)
+                        return xaml;
                 }
             }
             else
@@ -151,8 +151,7 @@ namespace SolmeTix.Extended.MAUI.Helpers
 
         public static NavigationPage WrapInNavigation(this Page page)
         {
-            var navigationPage = new NavigationPage(page);
-            return navigationPage;
+            return new NavigationPage(page);
         }
     }
 }

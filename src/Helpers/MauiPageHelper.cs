@@ -63,9 +63,9 @@ namespace SolmeTix.Extended.MAUI.Helpers
 				"Runtime XAML fallback is removed by the package feature switch in trimmed applications; registered compiled pages remain supported.")]
 		public static Page InstantiatePage(string name)
 		{
-			var tp = FindPageViewType(name);
-			if (tp != null)
-				return (Page)Activator.CreateInstance(tp.Get())!;
+			var pageType = FindPageViewType(name);
+			if (pageType != null)
+				return (Page)Activator.CreateInstance(pageType.Get())!;
 			if (RuntimeXamlSupported)
 				return new BindableContentPage().LoadFromXaml(LoadXamlSourceByName(name));
 			throw new InvalidOperationException($"Page '{name}' was not registered. Trimmed applications require compiled XAML with a registered page type.");

@@ -99,8 +99,7 @@ namespace SolmeTix.Extended.MAUI.Services
 		{
 			var nav = MainNavigation;
 			var current = nav.NavigationStack.LastOrDefault();
-			var p = MauiPageHelper.InstantiatePage<T>();
-			var page = p as IBindablePage;
+			var page = MauiPageHelper.InstantiatePage<T>() as IBindablePage;
 			if (page == null)
 				throw new Exception("Page is not IBindablePage");
 			page.Bundle = BundleHelper.CreateBundle(inflateBundle, animated);
@@ -143,8 +142,7 @@ namespace SolmeTix.Extended.MAUI.Services
 		{
 			var nav = MainNavigation;
 			var backPage = nav.NavigationStack.FirstOrDefault(p => Check<BACK_TYPE>(p, vmTag));
-			var p = MauiPageHelper.InstantiatePage<NEW_PAGE_TYPE>();
-			var page = p as IBindablePage;
+			var page = MauiPageHelper.InstantiatePage<NEW_PAGE_TYPE>() as IBindablePage;
 			if (page == null)
 				throw new Exception("Page is not IBindablePage");
 			page.Bundle = BundleHelper.CreateBundle(inflateBundle, animated);
@@ -155,8 +153,8 @@ namespace SolmeTix.Extended.MAUI.Services
 				// reachable.
 				if (!nav.NavigationStack.Contains(page as Page)) return;//тут проверка, добавилось ли наше новое окно в стек (иногда кидает ошибку о том, что нужна главная страница), если нет, то не удаляем
 				if (backPage != null)
-					foreach (var page1 in nav.NavigationStack.SkipWhile(p => p != backPage).Skip(1).TakeWhile(p => p != page).ToArray())
-						nav.Remove(page1);
+					foreach (var popPage in nav.NavigationStack.SkipWhile(p => p != backPage).Skip(1).TakeWhile(p => p != page).ToArray())
+						nav.Remove(popPage);
 				nav.Clean(page as Page);
 			});
 		}
@@ -228,8 +226,7 @@ namespace SolmeTix.Extended.MAUI.Services
 				return;
 			var pages = viewInfos.Select(info =>
 			{
-				var page1 = MauiPageHelper.InstantiatePage(info.ViewModelType);
-				var page = page1 as IBindablePage;
+				var page = MauiPageHelper.InstantiatePage(info.ViewModelType) as IBindablePage;
 				if (page == null)
 					throw new Exception("Page is not IBindablePage");
 				page.IsWeakPage = !navParameters.HasFlag(NavParams.UseTrail);

@@ -25,9 +25,9 @@ public class ExtendedDataTemplateSelector : DataTemplateSelector
         // "Cell" prefix.
         return _templates[layoutName] = new DataTemplate(() =>
         {
-            var name = MauiPageHelper.InstantiateViewWithPrefix(layoutName, "Cell");
-            Console.WriteLine($"DataTemplate: {name}");
-            return name;
+            var view = MauiPageHelper.InstantiateViewWithPrefix(layoutName, "Cell");
+            Console.WriteLine($"DataTemplate: {view}");
+            return view;
         });
     }
 }
